@@ -161,6 +161,26 @@ public partial class PLController : MonoBehaviour {
 		}
 	}
 
+	/// <summary>
+	/// Waits on unscaled time, so the loading stages also run while the game is paused or over
+	/// (time scale 0).
+	/// </summary>
+	private IEnumerator WaitForRealSeconds(float _seconds) {
+		float end = Time.realtimeSinceStartup + _seconds;
+		while (Time.realtimeSinceStartup < end) {
+			yield return null;
+		}
+	}
+
+	/// <summary>
+	/// Shows the loading wheel at the page's position and starts the request. The handler of the
+	/// request's result hides the wheel again.
+	/// </summary>
+	private void StartRequest(IEnumerator _request, float _x, float _y) {
+		ToggleLoadingWheel (true, false, _x, _y);
+		this.StartCoroutine (_request);
+	}
+
 	private void ToggleLoadingPage(bool _show) {
 		if (this.loadingPageObject != null) {
 			if (_show == true) {
@@ -432,7 +452,7 @@ public partial class PLController : MonoBehaviour {
 
 	private void RegisterSuccess() {
 
-		TogglePopUpDialog (false);
+		HideDialog ();
 
 		SetCurrentPage (Page.LoginUser);
 		ChangeScene ("LoginAsUserPage");
@@ -776,6 +796,464 @@ public partial class PLController : MonoBehaviour {
 		IOManager.Instance.SetButtonCallBack ("PlayMenu_Back_Button", this.BackToProfilePage);
 
 		GetQuickMatchDetails ();
+	}
+
+	/// <summary>
+	/// Writes the amount of the player's stock of that grade into the text. A grade the player
+	/// does not have leaves the text as it is.
+	/// </summary>
+	private void SetPlayerStock(string _grade, string _textName) {
+		for (int i = 0; i < PlayerData.Instance.PlayerStock.Count; i++) {
+			if (PlayerData.Instance.PlayerStock [i].grade == _grade) {
+				PageManager.Instance.GetTextGameObject (_textName).SetText (PlayerData.Instance.PlayerStock [i].amount);
+			}
+		}
+	}
+
+	/// <summary>
+	/// Each play toggle calls this when it changes; only the call for the toggle switched on acts.
+	/// The toggle that is on picks the mode page and asks for that mode's details.
+	/// </summary>
+	private void ChangePlayPage(bool _isOn) {
+		if (!_isOn) {
+			return;
+		}
+		if (PageManager.Instance.GetToggleGameObject ("PlayMenu_QuickMatch_Toggle").toggleRef.isOn) {
+			ChangeScene ("PlayMenu_QuickMatch");
+			GetQuickMatchDetails ();
+		} else if (PageManager.Instance.GetToggleGameObject ("PlayMenu_GroupChallenge_Toggle").toggleRef.isOn) {
+			ChangeScene ("PlayMenu_GroupChallenge");
+			StartRequest (PLEngine.Instance.RetrieveGroupChallengeList (username, password, version, platform, isMember, world), playPageLoadingWheelXPos, playPageLoadingWheelYPos);
+		} else if (PageManager.Instance.GetToggleGameObject ("PlayMenu_Tournament_Toggle").toggleRef.isOn) {
+			ChangeScene ("PlayMenu_Tournament");
+			StartRequest (PLEngine.Instance.RetrieveTournamentStatus (username, password, version, platform, isMember, world), playPageLoadingWheelXPos, playPageLoadingWheelYPos);
+		} else if (PageManager.Instance.GetToggleGameObject ("PlayMenu_Practice_Toggle").toggleRef.isOn) {
+			ChangeScene ("PlayMenu_Practice");
+			StartRequest (PLEngine.Instance.RetrievePracticeDetails (username, password, version, platform, isMember, world), playPageLoadingWheelXPos, playPageLoadingWheelYPos);
+		}
+	}
+
+	/// <summary>
+	/// The play control of every mode page. The mode is set here, when the round is asked for,
+	/// because the game reads it at pause and at game over.
+	/// </summary>
+	private void StartGame(GameplayMode _mode, Page _startingPage, IEnumerator _request) {
+		gameplayMode = _mode;
+		SetCurrentPage (_startingPage);
+		StartRequest (_request, playPageLoadingWheelXPos, playPageLoadingWheelYPos);
+	}
+
+	/// <summary>
+	/// Fills the list rows of the current page: row i shows item _page * _perPage + i through
+	/// _fillRow, which gets the row and the item. Rows past the end of the list are hidden. Returns
+	/// the item shown on each row.
+	/// </summary>
+	private List<int> SetupListRows(string _rowName, int _count, int _page, int _perPage, Action<int, int> _fillRow) {
+		List<int> rowNumber = new List<int> ();
+		for (int row = 0; row < _perPage; row++) {
+			int index = _page * _perPage + row;
+			PageManager.Instance.GetImageGameObject (_rowName + row + "_Image").imageGO.SetActive (index < _count);
+			if (index < _count) {
+				rowNumber.Add (index);
+				_fillRow (row, index);
+			}
+		}
+		return rowNumber;
+	}
+
+	#endregion
+	#region quick match
+
+	private void GetQuickMatchDetails() {
+		StartRequest (PLEngine.Instance.RetrieveQuickMatchDetails (username, password, version, platform, isMember, world), playPageLoadingWheelXPos, playPageLoadingWheelYPos);
+	}
+
+	private void SetupQuickMatchPage() {
+		ToggleLoadingWheel (false);
+		this.quickMatchBet = GameData.Instance.QuickMatchBet;
+		PageManager.Instance.GetTextGameObject ("PlayMenu_QuickMatch_Bet_Text").SetText (quickMatchBet);
+		IOManager.Instance.SetButtonCallBack ("PlayMenu_QuickMatch_Play_Button", () => StartGame (GameplayMode.QuickMatch, Page.QuickMatchStartingGame,
+			PLEngine.Instance.SearchQuickMatch (username, password, version, platform, isMember, world, quickMatchBet)));
+	}
+
+	#endregion
+	#region group challenge
+
+	/// <summary>
+	/// A row's button chooses its challenge; the first row is chosen until another is.
+	/// </summary>
+	private void SetupGroupChallengePage() {
+		ToggleLoadingWheel (false);
+		this.groupChallengeCount = GameData.Instance.GroupChallenge.Count;
+		this.groupChallengeChosenRow = 0;
+		this.groupChallengeRowNumber = SetupListRows ("PlayMenu_GroupChallenge_Row", groupChallengeCount, currentGroupChallengePage, numberOfGroupChallengePerPage, (_row, _index) => {
+			PageManager.Instance.GetTextGameObject ("PlayMenu_GroupChallenge_Row" + _row + "_Name_Text").SetText (GameData.Instance.GroupChallenge [_index].Name);
+			PageManager.Instance.GetTextGameObject ("PlayMenu_GroupChallenge_Row" + _row + "_Fee_Text").SetText (GameData.Instance.GroupChallenge [_index].Fee);
+			IOManager.Instance.SetButtonCallBack ("PlayMenu_GroupChallenge_Row" + _row + "_Button", () => this.groupChallengeChosenRow = _row);
+		});
+		IOManager.Instance.SetButtonCallBack ("PlayMenu_GroupChallenge_Play_Button", () => StartGame (GameplayMode.GroupChallenge, Page.GroupChallengeStartingGame,
+			PLEngine.Instance.PlayGroupChallengeGame (username, password, version, platform, isMember, world, GameData.Instance.GroupChallenge [groupChallengeRowNumber [groupChallengeChosenRow]].ID)));
+	}
+
+	#endregion
+	#region tournament
+
+	private void SetupTournamentPage() {
+		ToggleLoadingWheel (false);
+		PageManager.Instance.GetTextGameObject ("PlayMenu_Tournament_Status_Text").SetText (GameData.Instance.TournamentStatus);
+		PageManager.Instance.GetTextGameObject ("PlayMenu_Tournament_Fee_Text").SetText (GameData.Instance.TournamentFee);
+		this.opponentCount = GameData.Instance.Opponent.Count;
+		SetupListRows ("PlayMenu_Tournament_Opponent_Row", opponentCount, currentOpponentPage, numberOfOpponentPerPage, (_row, _index) => {
+			PageManager.Instance.GetTextGameObject ("PlayMenu_Tournament_Opponent_Row" + _row + "_Name_Text").SetText (GameData.Instance.Opponent [_index].Name);
+			PageManager.Instance.GetTextGameObject ("PlayMenu_Tournament_Opponent_Row" + _row + "_Score_Text").SetText (GameData.Instance.Opponent [_index].Score);
+		});
+		IOManager.Instance.SetButtonCallBack ("PlayMenu_Tournament_Play_Button", () => StartGame (GameplayMode.Tournament, Page.TournamentStartingGame,
+			PLEngine.Instance.PlayTournamentGame (username, password, version, platform, isMember, world)));
+	}
+
+	#endregion
+	#region practice
+
+	private void SetupPracticePage() {
+		ToggleLoadingWheel (false);
+		PageManager.Instance.GetTextGameObject ("PlayMenu_Practice_Fee_Text").SetText (GameData.Instance.PracticeFee);
+		PageManager.Instance.GetTextGameObject ("PlayMenu_Practice_BestTime_Text").SetText (GameData.Instance.PracticeBestTime);
+		IOManager.Instance.SetButtonCallBack ("PlayMenu_Practice_Play_Button", () => StartGame (GameplayMode.Practice, Page.PracticeStartingGame,
+			PLEngine.Instance.PlayPracticeGame (username, password, version, platform, isMember, world)));
+	}
+
+	#endregion
+	#region game
+
+	/// <summary>
+	/// Every mode's start ends here: the mode's game page, the league hidden, and the play timer on
+	/// unscaled time, before the game takes over through OnStartGame.
+	/// </summary>
+	private void SucessfullyStartGame() {
+		ToggleLoadingWheel (false);
+		switch (gameplayMode) {
+		case GameplayMode.QuickMatch:
+			SetCurrentPage (Page.QuickMatchGame);
+			break;
+		case GameplayMode.GroupChallenge:
+			SetCurrentPage (Page.GroupChallengeGame);
+			break;
+		case GameplayMode.Tournament:
+			SetCurrentPage (Page.TournamentGame);
+			break;
+		case GameplayMode.Practice:
+			SetCurrentPage (Page.PracticeGame);
+			break;
+		}
+		this.gameID = GameData.Instance.GameID;
+		TogglePocketLeague (false, false);
+		this.isPlaying = true;
+		this.succesfullySubmitScore = false;
+		this.playTimer = Time.realtimeSinceStartup;
+
+		if (OnStartGame != null) {
+			OnStartGame ();
+		}
+	}
+
+	/// <summary>
+	/// The game calls this at game over with the floored score. Quick match, group challenge and
+	/// tournament submit the score; practice submits the whole seconds played. A round outside the
+	/// league submits nothing.
+	/// </summary>
+	public void EndGame(float _score) {
+		this.isPlaying = false;
+		this.score = _score.ToString ();
+		this.playTime = Mathf.Floor (Time.realtimeSinceStartup - playTimer).ToString ();
+
+		switch (gameplayMode) {
+		case GameplayMode.QuickMatch:
+			this.StartCoroutine (PLEngine.Instance.SubmitQuickMatchScore (username, password, version, platform, isMember, world, gameID, score));
+			break;
+		case GameplayMode.GroupChallenge:
+			this.StartCoroutine (PLEngine.Instance.SubmitGroupChallengeScore (username, password, version, platform, isMember, world, gameID, score));
+			break;
+		case GameplayMode.Tournament:
+			this.StartCoroutine (PLEngine.Instance.SubmitTournamentScore (username, password, version, platform, isMember, world, gameID, score));
+			break;
+		case GameplayMode.Practice:
+			this.StartCoroutine (PLEngine.Instance.SubmitPlayPracticeTime (username, password, version, platform, isMember, world, gameID, playTime));
+			break;
+		}
+	}
+
+	private void CompleteSubmitScore() {
+		this.succesfullySubmitScore = true;
+
+		if (OnCompleteSubmitScore != null) {
+			OnCompleteSubmitScore ();
+		}
+	}
+
+	/// <summary>
+	/// The game-over button: the stock count that comes back brings the player into the league.
+	/// </summary>
+	private void GetStockCount() {
+		SetCurrentPage (Page.ReturningToPocketLeague);
+		ToggleLoadingWheel (true);
+		this.StartCoroutine (PLEngine.Instance.RetrieveStockCount (username, password, version, platform, isMember, world));
+	}
+
+	private void ReturnToPocketLeague() {
+		ToggleGameOverButton (false, 0, 0);
+		ToggleLoadingWheel (false);
+		TogglePocketLeague (true, false);
+		SetupProfilePage ();
+
+		if (OnCompleteGame != null) {
+			OnCompleteGame ();
+		}
+	}
+
+	#endregion
+	#region info
+
+	/// <summary>
+	/// Opens the info page on its notification list. After login, the notification result goes to
+	/// SetupNotificationPage.
+	/// </summary>
+	private void SetupInfoPage() {
+		SetCurrentPage (Page.Info);
+		IOManager.Instance.SetToggleCallBack ("Info_Notification_Toggle", ChangeInfoPage);
+		IOManager.Instance.SetToggleCallBack ("Info_News_Toggle", ChangeInfoPage);
+		IOManager.Instance.SetToggleCallBack ("Info_History_Toggle", ChangeInfoPage);
+		IOManager.Instance.SetButtonCallBack ("Info_Back_Button", this.BackToProfilePage);
+
+		Toggle notificationToggle = PageManager.Instance.GetToggleGameObject ("Info_Notification_Toggle").toggleRef;
+		if (notificationToggle.isOn) {
+			ChangeInfoPage (true);
+		} else {
+			notificationToggle.isOn = true;
+		}
+	}
+
+	/// <summary>
+	/// Same rule as ChangePlayPage: the toggle that is on asks for its list, and the list's handler
+	/// shows it.
+	/// </summary>
+	private void ChangeInfoPage(bool _isOn) {
+		if (!_isOn) {
+			return;
+		}
+		if (PageManager.Instance.GetToggleGameObject ("Info_Notification_Toggle").toggleRef.isOn) {
+			StartRequest (PLEngine.Instance.RetrieveNotificationRequest (username, password, version, platform, isMember, world), infoPageLoadingWheelXPos, infoPageLoadingWheelYPos);
+		} else if (PageManager.Instance.GetToggleGameObject ("Info_News_Toggle").toggleRef.isOn) {
+			StartRequest (PLEngine.Instance.RetrieveNews (username, password, version, platform, isMember, world), infoPageLoadingWheelXPos, infoPageLoadingWheelYPos);
+		} else if (PageManager.Instance.GetToggleGameObject ("Info_History_Toggle").toggleRef.isOn) {
+			StartRequest (PLEngine.Instance.RetrieveHistory (username, password, version, platform, isMember, world), infoPageLoadingWheelXPos, infoPageLoadingWheelYPos);
+		}
+	}
+
+	private void SetupNotificationPage() {
+		ToggleLoadingWheel (false);
+		ChangeScene ("InfoMenu_Notification");
+		this.notificationCount = InfoData.Instance.Notification.Count;
+		this.notificationRowNumber = SetupListRows ("Info_Notification_Row", notificationCount, currentNotificationPage, numberOfNotificationPerPage, (_row, _index) => {
+			PageManager.Instance.GetTextGameObject ("Info_Notification_Row" + _row + "_Message_Text").SetText (InfoData.Instance.Notification [_index].Message);
+			IOManager.Instance.SetButtonCallBack ("Info_Notification_Row" + _row + "_Button", () => GetNotificationData (_row));
+		});
+	}
+
+	private void GetNotificationData(int _row) {
+		this.notificationID = InfoData.Instance.Notification [notificationRowNumber [_row]].ID;
+		this.notificationType = InfoData.Instance.Notification [notificationRowNumber [_row]].Type;
+		StartRequest (PLEngine.Instance.RetrieveNotificationData (username, password, version, platform, isMember, world, notificationID), infoPageLoadingWheelXPos, infoPageLoadingWheelYPos);
+	}
+
+	/// <summary>
+	/// A friend request can be accepted or rejected here; other notifications only show their text.
+	/// </summary>
+	private void SetupNotificationDataPage() {
+		ToggleLoadingWheel (false);
+		SetCurrentPage (Page.NotificationData);
+		ChangeScene ("NotificationDataPage");
+		PageManager.Instance.GetTextGameObject ("NotificationData_Sender_Text").SetText (InfoData.Instance.NotificationDetail.Sender);
+		PageManager.Instance.GetTextGameObject ("NotificationData_Message_Text").SetText (InfoData.Instance.NotificationDetail.Message);
+
+		bool friendRequest = notificationType == "FriendRequest";
+		PageManager.Instance.GetButtonGameObject ("NotificationData_Accept_Button").buttonGO.SetActive (friendRequest);
+		PageManager.Instance.GetButtonGameObject ("NotificationData_Reject_Button").buttonGO.SetActive (friendRequest);
+		IOManager.Instance.SetButtonCallBack ("NotificationData_Accept_Button", () => {
+			this.friendRequestAlertMessage = "Friend request accepted";
+			StartRequest (PLEngine.Instance.AcceptFriend (username, password, version, platform, isMember, world, notificationID), infoPageLoadingWheelXPos, infoPageLoadingWheelYPos);
+		});
+		IOManager.Instance.SetButtonCallBack ("NotificationData_Reject_Button", () => {
+			this.friendRequestAlertMessage = "Friend request rejected";
+			StartRequest (PLEngine.Instance.RejectFriend (username, password, version, platform, isMember, world, notificationID), infoPageLoadingWheelXPos, infoPageLoadingWheelYPos);
+		});
+		IOManager.Instance.SetButtonCallBack ("NotificationData_Back_Button", this.BackToNotificationPage);
+	}
+
+	private void BackToNotificationPage() {
+		SetCurrentPage (Page.Info);
+		ChangeScene ("InfoMenu_Notification");
+	}
+
+	private void SetupNewsPage() {
+		ToggleLoadingWheel (false);
+		ChangeScene ("InfoMenu_News");
+		this.newsCount = InfoData.Instance.News.Count;
+		SetupListRows ("Info_News_Row", newsCount, currentNewsPage, numberOfNewsPerPage, (_row, _index) => {
+			PageManager.Instance.GetTextGameObject ("Info_News_Row" + _row + "_Title_Text").SetText (InfoData.Instance.News [_index].Title);
+			PageManager.Instance.GetTextGameObject ("Info_News_Row" + _row + "_Content_Text").SetText (InfoData.Instance.News [_index].Content);
+		});
+	}
+
+	private void SetupHistoryPage() {
+		ToggleLoadingWheel (false);
+		ChangeScene ("InfoMenu_History");
+		this.historyCount = InfoData.Instance.History.Count;
+		this.historyRowNumber = SetupListRows ("Info_History_Row", historyCount, currentHistoryPage, numberOfHistoryPerPage, (_row, _index) => {
+			PageManager.Instance.GetTextGameObject ("Info_History_Row" + _row + "_Mode_Text").SetText (InfoData.Instance.History [_index].Mode);
+			PageManager.Instance.GetTextGameObject ("Info_History_Row" + _row + "_Score_Text").SetText (InfoData.Instance.History [_index].Score);
+			IOManager.Instance.SetButtonCallBack ("Info_History_Row" + _row + "_Button", () => SetupHistoryDataPage (_row));
+		});
+	}
+
+	private void SetupHistoryDataPage(int _row) {
+		HistoryItem history = InfoData.Instance.History [historyRowNumber [_row]];
+		SetCurrentPage (Page.History);
+		ChangeScene ("HistoryDataPage");
+		PageManager.Instance.GetTextGameObject ("HistoryData_Mode_Text").SetText (history.Mode);
+		PageManager.Instance.GetTextGameObject ("HistoryData_Score_Text").SetText (history.Score);
+		PageManager.Instance.GetTextGameObject ("HistoryData_Date_Text").SetText (history.Date);
+		IOManager.Instance.SetButtonCallBack ("HistoryData_Back_Button", this.BackToHistoryPage);
+	}
+
+	private void BackToHistoryPage() {
+		SetCurrentPage (Page.Info);
+		ChangeScene ("InfoMenu_History");
+	}
+
+	#endregion
+	#region friend
+
+	private void GetFriendList() {
+		SetCurrentPage (Page.Friend);
+		this.searchUserName = string.Empty;
+		StartRequest (PLEngine.Instance.RetrieveFriendList (username, password, version, platform, isMember, world), friendPageLoadingWheelXPos, friendPageLoadingWheelYPos);
+	}
+
+	/// <summary>
+	/// Shows the friend list and, once a name was searched, the users found for it. A friend's row
+	/// opens the friend's profile; a found user's row sends that user a friend request.
+	/// </summary>
+	private void SetupFriendPage() {
+		ToggleLoadingWheel (false);
+		ChangeScene ("FriendPage");
+		this.friendCount = FriendData.Instance.Friend.Count;
+		this.friendRowNumber = SetupListRows ("Friend_Row", friendCount, currentFriendPage, numberOfFriendPerPage, (_row, _index) => {
+			PageManager.Instance.GetTextGameObject ("Friend_Row" + _row + "_Name_Text").SetText (FriendData.Instance.Friend [_index].Name);
+			IOManager.Instance.SetButtonCallBack ("Friend_Row" + _row + "_Button", () => SetupFriendProfilePage (_row));
+		});
+		this.searchUserCount = string.IsNullOrEmpty (searchUserName) ? 0 : FriendData.Instance.SearchUser.Count;
+		this.searchUserRowNumber = SetupListRows ("Friend_SearchUser_Row", searchUserCount, currentSearchUserPage, numberOfSearchUserPerPage, (_row, _index) => {
+			PageManager.Instance.GetTextGameObject ("Friend_SearchUser_Row" + _row + "_Name_Text").SetText (FriendData.Instance.SearchUser [_index].Name);
+			IOManager.Instance.SetButtonCallBack ("Friend_SearchUser_Row" + _row + "_Button", () => AddFriend (_row));
+		});
+		IOManager.Instance.SetButtonCallBack ("Friend_Search_Button", this.SearchUser);
+		IOManager.Instance.SetButtonCallBack ("Friend_Back_Button", this.BackToProfilePage);
+	}
+
+	private void SearchUser() {
+		this.searchUserName = IOManager.Instance.GetInputFieldDataString ("Friend_Search_InputField");
+		StartRequest (PLEngine.Instance.SearchUser (username, password, version, platform, isMember, world, searchUserName), friendPageLoadingWheelXPos, friendPageLoadingWheelYPos);
+	}
+
+	private void AddFriend(int _row) {
+		this.foundFriendIndex = searchUserRowNumber [_row];
+		this.userID = FriendData.Instance.SearchUser [foundFriendIndex].ID;
+		this.friendRequestAlertMessage = "Friend request sent to " + FriendData.Instance.SearchUser [foundFriendIndex].Name;
+		StartRequest (PLEngine.Instance.AddFriend (username, password, version, platform, isMember, world, userID), friendPageLoadingWheelXPos, friendPageLoadingWheelYPos);
+	}
+
+	private void SetupFriendProfilePage(int _row) {
+		UserItem friend = FriendData.Instance.Friend [friendRowNumber [_row]];
+		this.userID = friend.ID;
+		SetCurrentPage (Page.FriendProfile);
+		ChangeScene ("FriendProfilePage");
+		PageManager.Instance.GetTextGameObject ("FriendProfile_Name_Text").SetText (friend.Name);
+		PageManager.Instance.GetTextGameObject ("FriendProfile_Rank_Text").SetText (friend.Rank);
+		PageManager.Instance.ChangeUserImage ("FriendProfile_ProfilePicture_Image", friend.ProfilePicURL);
+		IOManager.Instance.SetButtonCallBack ("FriendProfile_Delete_Button", () => {
+			this.friendRequestAlertMessage = "Friend deleted";
+			StartRequest (PLEngine.Instance.DeleteFriend (username, password, version, platform, isMember, world, userID), friendProfilePageLoadingWheelXPos, friendProfilePageLoadingWheelYPos);
+		});
+		IOManager.Instance.SetButtonCallBack ("FriendProfile_Back_Button", this.BackToFriendPage);
+	}
+
+	/// <summary>
+	/// Adding, deleting, accepting and rejecting all end here: the alert says what was done, and
+	/// its button shows the friend list again.
+	/// </summary>
+	private void CompleteFriendRequest() {
+		ToggleLoadingWheel (false);
+		ShowAlertDialog (friendRequestAlertMessage, this.BackToFriendPage);
+	}
+
+	private void BackToFriendPage() {
+		HideDialog ();
+		GetFriendList ();
+	}
+
+	#endregion
+	#region rank
+
+	private void SetupRankPage() {
+		ChangeScene ("RankPage");
+		IOManager.Instance.SetToggleCallBack ("Rank_Personal_Toggle", ChangeRankPage);
+		IOManager.Instance.SetToggleCallBack ("Rank_Friend_Toggle", ChangeRankPage);
+		IOManager.Instance.SetToggleCallBack ("Rank_Top_Toggle", ChangeRankPage);
+		IOManager.Instance.SetButtonCallBack ("Rank_Back_Button", this.BackToProfilePage);
+
+		Toggle personalToggle = PageManager.Instance.GetToggleGameObject ("Rank_Personal_Toggle").toggleRef;
+		if (personalToggle.isOn) {
+			ChangeRankPage (true);
+		} else {
+			personalToggle.isOn = true;
+		}
+	}
+
+	private void ChangeRankPage(bool _isOn) {
+		if (!_isOn) {
+			return;
+		}
+		if (PageManager.Instance.GetToggleGameObject ("Rank_Personal_Toggle").toggleRef.isOn) {
+			StartRequest (PLEngine.Instance.RetrievePersonalRankPage (username, password, version, platform, isMember, world), rankPageLoadingWheelXPos, rankPageLoadingWheelYPos);
+		} else if (PageManager.Instance.GetToggleGameObject ("Rank_Friend_Toggle").toggleRef.isOn) {
+			StartRequest (PLEngine.Instance.RetrieveFriendRankPage (username, password, version, platform, isMember, world), rankPageLoadingWheelXPos, rankPageLoadingWheelYPos);
+		} else if (PageManager.Instance.GetToggleGameObject ("Rank_Top_Toggle").toggleRef.isOn) {
+			StartRequest (PLEngine.Instance.RetrieveTopRankPage (username, password, version, platform, isMember, world), rankPageLoadingWheelXPos, rankPageLoadingWheelYPos);
+		}
+	}
+
+	/// <summary>
+	/// The personal, friend and top rank pages share these rows; the toggle that is on tells whose
+	/// page and count they are.
+	/// </summary>
+	private void SetupRankDataPage() {
+		ToggleLoadingWheel (false);
+		int count = RankData.Instance.Rank.Count;
+		Action<int, int> fillRow = (_row, _index) => {
+			PageManager.Instance.GetTextGameObject ("Rank_Row" + _row + "_Position_Text").SetText (RankData.Instance.Rank [_index].Position);
+			PageManager.Instance.GetTextGameObject ("Rank_Row" + _row + "_Name_Text").SetText (RankData.Instance.Rank [_index].Name);
+			PageManager.Instance.GetTextGameObject ("Rank_Row" + _row + "_Score_Text").SetText (RankData.Instance.Rank [_index].Score);
+		};
+		if (PageManager.Instance.GetToggleGameObject ("Rank_Personal_Toggle").toggleRef.isOn) {
+			this.personalRankCount = count;
+			SetupListRows ("Rank_Row", personalRankCount, currentPersonalRankPage, numberOfPersonalRankPerPage, fillRow);
+		} else if (PageManager.Instance.GetToggleGameObject ("Rank_Friend_Toggle").toggleRef.isOn) {
+			this.friendRankCount = count;
+			SetupListRows ("Rank_Row", friendRankCount, currentFriendRankPage, numberOfFriendRankPerPage, fillRow);
+		} else {
+			this.topRankCount = count;
+			SetupListRows ("Rank_Row", topRankCount, currentTopRankPage, numberOfTopRankPerPage, fillRow);
+		}
 	}
 
 	#endregion

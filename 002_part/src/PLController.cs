@@ -7,6 +7,23 @@ using UnityEngine.SceneManagement;
 
 public partial class PLController : MonoBehaviour 
 {
+    public enum Page
+    {
+        None, Main, Guest, LoginUser, LoginVip, Register, Loading, Profile,
+        QuickMatchStartingGame, QuickMatchGame, GroupChallengeStartingGame, GroupChallengeGame,
+        TournamentStartingGame, TournamentGame, PracticeStartingGame, PracticeGame, ReturningToPocketLeague,
+        Info, NotificationData, History, Friend, FriendProfile
+    }
+
+    /// <summary>
+    /// Default is a round outside the league, as a guest plays it. Any other mode makes the game
+    /// treat the round as a league round.
+    /// </summary>
+    public enum GameplayMode
+    {
+        None, Default, QuickMatch, GroupChallenge, Tournament, Practice
+    }
+
     public static PLController Instance;
 
     public Page currentPage;
@@ -318,10 +335,10 @@ public partial class PLController : MonoBehaviour
         currentPersonalRankPage = 0;
 
         numberOfFriendRankPerPage = 4;
-        currentPersonalRankPage = 0;
+        currentFriendRankPage = 0;
 
         numberOfTopRankPerPage = 4;
-        currentTopRankPage = 4;
+        currentTopRankPage = 0;
 
         numberOfSearchUserPerPage = 6;
         currentSearchUserPage = 0;
@@ -512,6 +529,7 @@ public partial class PLController : MonoBehaviour
         Debug.Log("Guest Button Clicked");
         // Membership is stored as the text "True" or "False", not as a bool.
         isMember = "False";
+        gameplayMode = GameplayMode.Default;
         TogglePocketLeague(false, false);
         ToggleLoadingPage(false);
 
@@ -746,6 +764,151 @@ public partial class PLController : MonoBehaviour
         ToggleLoadingWheel(false, false, 0f, 0f);
         ToggleLoadingPage(false);
         ResetLoadingPage();
+    }
+
+    void SetCurrentPage(Page _page)
+    {
+        previousPage = currentPage;
+        currentPage = _page;
+    }
+
+    /// <summary>
+    /// Hides the page shown before and shows the named one, with the menu that holds it.
+    /// </summary>
+    void ChangeScene(string _pageName)
+    {
+        PageManager.Instance.HidePage();
+        PageManager.Instance.ShowPage(_pageName);
+    }
+
+    /// <summary>
+    /// The league's pages and the main menu's league buttons are switched separately.
+    /// </summary>
+    void TogglePocketLeague(bool _showLeague, bool _showButtons)
+    {
+        pocketLeagueBackgroundObject.SetActive(_showLeague);
+        TogglePocketLeagueButton(_showButtons);
+    }
+
+    public void TogglePocketLeagueButton(bool _show)
+    {
+        pocketLeagueButtonObject.SetActive(_show);
+    }
+
+    void ToggleEventSystem(bool _enable)
+    {
+        eventSystem.SetActive(_enable);
+    }
+
+    bool GetIsMember()
+    {
+        return isMember == "True";
+    }
+
+    /// <summary>
+    /// Forgets the last login. world goes back to "POCKET", since Vip() extends it. The next login
+    /// waits for its notification request again, so the completion goes back to the done flag
+    /// that LoadingPage moved to SetupNotificationPage.
+    /// </summary>
+    void ResetVariables()
+    {
+        username = string.Empty;
+        password = string.Empty;
+        isMember = "False";
+        world = "POCKET";
+        gameplayMode = GameplayMode.None;
+        gameID = string.Empty;
+        playButtonAvailabilityCheck = 1;
+        toggleIsOff = false;
+
+        PLEngine.Instance.OnRetrieveNotificationJobComplete -= SetupNotificationPage;
+        PLEngine.Instance.OnRetrieveNotificationJobComplete -= CompleteNotificationRequest;
+        PLEngine.Instance.OnRetrieveNotificationJobComplete += CompleteNotificationRequest;
+    }
+
+    /// <summary>
+    /// The game-over button is found while active, wired to return to the league, then hidden
+    /// until a league round ends.
+    /// </summary>
+    void SetupGameOverButton()
+    {
+        gameOverObject = GameObject.FindGameObjectWithTag("PocketLeague_GameOver");
+        gameOverButtonObject = GameObject.FindGameObjectWithTag("PocketLeague_GameOver_Button");
+        IOManager.Instance.SetCustomCallBack(gameOverButtonObject.GetComponent<Button>(), GetStockCount);
+        ToggleGameOverButton(false, 0, 0);
+    }
+
+    /// <summary>
+    /// The button is moved to the given position only when it is shown. The z value is kept.
+    /// </summary>
+    public void ToggleGameOverButton(bool _show, float _x, float _y)
+    {
+        gameOverObject.SetActive(_show);
+        if(_show == true)
+        {
+            gameOverButtonObject.transform.position = new Vector3(_x, _y, gameOverButtonObject.transform.position.z);
+        }
+    }
+
+    /// <summary>
+    /// Every engine error ends here. errorLoading stops the loading stages. A failed registration
+    /// offers a retry, a failed login goes back to its login page, and anything else goes back to
+    /// the profile page.
+    /// </summary>
+    void Error(string _message)
+    {
+        Debug.Log("Error: " + _message);
+        error = _message;
+        errorLoading = true;
+        ToggleLoadingWheel(false);
+        ToggleLoadingPage(false);
+
+        if(currentPage == Page.Register)
+        {
+            ShowConfirmationDialog(error + ". Try again?", RetrySubmittion, BackToRegisterPage);
+        }
+        else if(currentPage == Page.Loading)
+        {
+            ShowAlertDialog(error, BackToLoginPage);
+        }
+        else
+        {
+            ShowAlertDialog(error, BackToProfilePage);
+        }
+    }
+
+    /// <summary>
+    /// previousPage is the login page that started the loading. Vip() is not called again, because
+    /// it would extend world once more.
+    /// </summary>
+    void BackToLoginPage()
+    {
+        HideDialog();
+        SetCurrentPage(previousPage);
+        if(currentPage == Page.LoginVip)
+        {
+            ChangeScene("LoginAsVipPage");
+        }else{
+            ChangeScene("LoginAsUserPage");
+        }
+    }
+
+    void BackToMainMenu()
+    {
+        HideDialog();
+        ResetVariables();
+        TogglePocketLeague(false, true);
+        SetCurrentPage(Page.Main);
+
+        if(OnCompleteLogout != null)
+            OnCompleteLogout();
+    }
+
+    void BackToProfilePage()
+    {
+        HideDialog();
+        SetCurrentPage(Page.Profile);
+        ChangeScene("ProfilePage");
     }
 
 }
