@@ -82,8 +82,9 @@ public class Session
 
 	public void Register(string username, string nickname, string password = "secret")
 	{
-		Do("click UserButton", "click User_Register_Button",
-			"type RegisterPage_Username_TextField " + username, "type RegisterPage_Password_TextField " + password,
+		if (Shown("UserButton")) Do("click UserButton");
+		if (Shown("User_Register_Button")) Do("click User_Register_Button");
+		Do("type RegisterPage_Username_TextField " + username, "type RegisterPage_Password_TextField " + password,
 			"type RegisterPage_Nickname_TextField " + nickname, "type RegisterPage_Mobile_TextField 0812",
 			"type RegisterPage_Email_TextField " + username + "@mail.example");
 		if (!Get<Toggle>("RegisterPage_Term_Toggle").isOn) Do("click RegisterPage_Term_Toggle");
