@@ -18,22 +18,23 @@ public class InfoFriendRankTests
 		league.Do("click Okay", "wait 0.1", "click Friend_Back_Button");
 	}
 
-	static void OpenFirstNotification(Session league)
-	{
-		league.Do("click Profile_NotificationActive_Button", "wait 0.1", "click Info_Notification_Row0_Button", "wait 0.1");
-	}
-
-	[Fact]
-	public void AnAcceptedFriendRequestMakesFriendsWhoCanSeeAndDeleteEachOther()
+	/// <summary>Ann asks Bob to be friends; Bob logs in and opens the request.</summary>
+	static Session OpenFriendRequest()
 	{
 		Session league = new Session();
 		league.Register("bob", "Bob");
 		league.Do("click Okay");
 		league.RegisterAndLogin("ann", "Ann");
 		SendFriendRequest(league, "Bob");
-
 		SwitchUser(league, "bob");
-		OpenFirstNotification(league);
+		league.Do("click Profile_NotificationActive_Button", "wait 0.1", "click Info_Notification_Row0_Button", "wait 0.1");
+		return league;
+	}
+
+	[Fact]
+	public void AnAcceptedFriendRequestMakesFriendsWhoCanSeeAndDeleteEachOther()
+	{
+		Session league = OpenFriendRequest();
 		Assert.Equal(PLController.Page.NotificationData, PLController.Instance.currentPage);
 		Assert.Equal("ann", Text("NotificationData_Sender_Text"));
 		Assert.Equal("Ann wants to be your friend", Text("NotificationData_Message_Text"));
@@ -60,13 +61,7 @@ public class InfoFriendRankTests
 	[Fact]
 	public void ARejectedFriendRequestLeavesNoFriendAndNoNotification()
 	{
-		Session league = new Session();
-		league.Register("bob", "Bob");
-		league.Do("click Okay");
-		league.RegisterAndLogin("ann", "Ann");
-		SendFriendRequest(league, "Bob");
-		SwitchUser(league, "bob");
-		OpenFirstNotification(league);
+		Session league = OpenFriendRequest();
 		league.Do("click NotificationData_Reject_Button", "wait 0.1");
 		Assert.Equal("Friend request rejected", Text("DialogText"));
 		league.Do("click Okay", "wait 0.1");
