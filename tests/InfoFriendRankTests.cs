@@ -94,7 +94,7 @@ public class InfoFriendRankTests
 		league.Do("click Profile_Notification_Button", "wait 0.1", "click Info_News_Toggle", "wait 0.1");
 		Assert.Equal("Welcome", Text("Info_News_Row0_Title_Text"));
 		league.Do("back");
-		RoundTests.PlayRound(league, "Tournament");
+		league.PlayRound("Tournament");
 		league.Do("click GameOverButton", "wait 0.1", "click Profile_Notification_Button", "wait 0.1", "click Info_History_Toggle", "wait 0.1", "click Info_History_Row0_Button");
 		Assert.Equal(PLController.Page.History, PLController.Instance.currentPage);
 		Assert.Equal("Tournament", Text("HistoryData_Mode_Text"));
@@ -112,7 +112,7 @@ public class InfoFriendRankTests
 		league.Do("click Okay");
 		league.RegisterAndLogin("cat", "Cat");
 		SwitchUser(league, "bob");
-		RoundTests.PlayRound(league, "QuickMatch");
+		league.PlayRound("QuickMatch");
 		league.Do("click GameOverButton", "wait 0.1");
 		SwitchUser(league, "cat");
 		Assert.Equal("2", Text("Profile_Ranking_World_Text"));

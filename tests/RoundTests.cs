@@ -5,18 +5,6 @@ using static Session;
 /// <summary>League rounds: the play page (L7) and a round in each mode (L8), through the host.</summary>
 public class RoundTests
 {
-	/// <summary>From the profile: picks the mode, plays, scores a letter, hits a bomb and waits for the league result.</summary>
-	public static void PlayRound(Session league, string mode)
-	{
-		league.Do("click Profile_Play_Button", "wait 0.1", "click PlayMenu_" + mode + "_Toggle", "wait 0.1", "click PlayMenu_" + mode + "_Play_Button", "wait 0.1");
-		if (Shown("BtnOK")) league.Do("click BtnOK");
-		league.Do("wait 1.8");
-		Hit("Letter");
-		league.Do("wait 0.1");
-		Hit("Bomb");
-		league.Do("wait 1.1");
-	}
-
 	[Fact]
 	public void PlayPageShowsTheStocksAndEachModesDetails()
 	{
@@ -84,9 +72,9 @@ public class RoundTests
 	{
 		Session league = new Session();
 		league.RegisterAndLogin("ann", "Ann");
-		PlayRound(league, "QuickMatch");
+		league.PlayRound("QuickMatch");
 		league.Do("click GameOverButton", "wait 0.1");
-		PlayRound(league, "QuickMatch");
+		league.PlayRound("QuickMatch");
 		league.Do("click GameOverButton", "wait 0.1");
 		Assert.Equal("0", Text("Profile_Stock_User_Coin_Text"));
 
@@ -95,5 +83,18 @@ public class RoundTests
 		Assert.False(Shown("/Game/UI") && GloVar.isPlaying);
 		league.Do("click Okay");
 		Assert.True(Shown("ProfilePage") && !Shown("PopUpDialog"));
+	}
+
+	[Fact]
+	public void AGuestRoundAfterALeagueRoundHasTheFullPauseMenu()
+	{
+		Session league = new Session();
+		league.RegisterAndLogin("ann", "Ann");
+		league.Do("click Profile_Play_Button", "wait 0.1", "click PlayMenu_QuickMatch_Play_Button", "wait 0.1", "click BtnOK", "click BtnPause", "click BtnResume");
+		Hit("Bomb");
+		league.Do("wait 1.1", "click GameOverButton", "wait 0.1");
+		league.Logout();
+		league.Do("click GuestButton", "click BtnPause");
+		Assert.True(Shown("UIMenuPause/BtnRestart") && Shown("UIMenuPause/BtnMenu"));
 	}
 }

@@ -105,6 +105,18 @@ public class Session
 		Do("type User_Username_InputField " + username, "type User_Password_InputField " + password, "click User_Login_Button", "wait 10");
 	}
 
+	/// <summary>From the profile: picks the mode, plays, scores a letter, hits a bomb and waits for the league result.</summary>
+	public void PlayRound(string mode)
+	{
+		Do("click Profile_Play_Button", "wait 0.1", "click PlayMenu_" + mode + "_Toggle", "wait 0.1", "click PlayMenu_" + mode + "_Play_Button", "wait 0.1");
+		if (Shown("BtnOK")) Do("click BtnOK");
+		Do("wait 1.8");
+		Hit("Letter");
+		Do("wait 0.1");
+		Hit("Bomb");
+		Do("wait 1.1");
+	}
+
 	public void Logout()
 	{
 		Do("click Profile_Logout_Button", "click Yes");

@@ -373,10 +373,8 @@ public class MainUI : MonoBehaviour
 		#region PocketLeague
 		// In league rounds the pause menu hides restart and menu, so a round can't be abandoned or
 		// restarted that way.
-		if(PLController.Instance.gameplayMode != PLController.GameplayMode.Default ) {
-			btnRestart.gameObject.SetActive(false);
-			btnMenu.gameObject.SetActive(false);
-		}
+		btnRestart.gameObject.SetActive(PLController.Instance.gameplayMode == PLController.GameplayMode.Default);
+		btnMenu.gameObject.SetActive(PLController.Instance.gameplayMode == PLController.GameplayMode.Default);
 		#endregion
     }
 
