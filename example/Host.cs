@@ -75,15 +75,15 @@ public class Host
 	/// <summary>Runs one typed command; only show prints anything, apart from a mistake.</summary>
 	public string Run(string command)
 	{
+		// The command, the name or argument, and the text for type and choose.
 		string[] words = command.Trim().Split(' ', 3);
-		string rest = words.Length > 2 ? words[1] + " " + words[2] : words.Length > 1 ? words[1] : "";
-		GameObject target = words.Length > 1 ? GameObject.Find(words[1]) : null;
+		string argument = words.Length > 1 ? words[1] : "";
 		string text = words.Length > 2 ? words[2] : "";
 		switch (words[0]) {
 		case "show":
 			return Show();
 		case "wait":
-			for (float t = 0; t < float.Parse(rest) - 1e-4f; t += Engine.FrameTime) Engine.Frame();
+			for (float t = 0; t < float.Parse(argument) - 1e-4f; t += Engine.FrameTime) Engine.Frame();
 			return "";
 		case "hold":
 			GameObject.Find("/Game/Input").SendMessage("OnMouseDown");
@@ -96,14 +96,15 @@ public class Host
 			Engine.Frame();
 			return "";
 		case "answer":
-			EtceteraAndroidManager.AlertButtonClicked(rest);
+			EtceteraAndroidManager.AlertButtonClicked(argument);
 			return "";
 		case "click":
 		case "type":
 		case "choose":
-			if (!target) return "nothing active is called " + (words.Length > 1 ? words[1] : "") + "\n";
+			GameObject target = GameObject.Find(argument);
+			if (!target) return "nothing active is called " + argument + "\n";
 			Selectable control = target.GetComponent<Selectable>();
-			if (control && !control.interactable) return words[1] + " is disabled\n";
+			if (control && !control.interactable) return argument + " is disabled\n";
 			if (words[0] == "type") {
 				InputField field = target.GetComponent<InputField>();
 				field.text = text;

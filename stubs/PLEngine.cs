@@ -115,7 +115,7 @@ public class PLEngine : MonoBehaviour
 		Account account = Caller(username, password, OnProfileError);
 		if (account == null) yield break;
 		PlayerData.Instance.Name = account.Nickname;
-		PlayerData.Instance.ProfilePicURL = "https://pictures.pocket-league.example/" + account.Username + ".png";
+		PlayerData.Instance.ProfilePicURL = PictureURL(account);
 		FillRanks(account);
 		FillStock(account);
 		OnProfileJobComplete?.Invoke();
@@ -154,9 +154,14 @@ public class PLEngine : MonoBehaviour
 		PlayerData.Instance.PlayerStock = account.Stock.Select(s => new StockItem { grade = s.Key, amount = s.Value.ToString() }).ToList();
 	}
 
+	string PictureURL(Account account) { return "https://pictures.pocket-league.example/" + account.Username + ".png"; }
+
+	/// <summary>The world rank: one more than the accounts with a better best league score.</summary>
+	string WorldRank(Account account) { return (1 + accounts.Count(a => a.BestScore > account.BestScore)).ToString(); }
+
 	void FillRanks(Account account)
 	{
-		PlayerData.Instance.Rank = (1 + accounts.Count(a => a.BestScore > account.BestScore)).ToString();
+		PlayerData.Instance.Rank = WorldRank(account);
 		PlayerData.Instance.TournamentRank = (1 + accounts.Count(a => a.BestTournamentScore > account.BestTournamentScore)).ToString();
 	}
 
@@ -336,8 +341,7 @@ public class PLEngine : MonoBehaviour
 
 	UserItem User(Account account)
 	{
-		return new UserItem { ID = account.Username, Name = account.Nickname, Rank = (1 + accounts.Count(a => a.BestScore > account.BestScore)).ToString(),
-			ProfilePicURL = "https://pictures.pocket-league.example/" + account.Username + ".png" };
+		return new UserItem { ID = account.Username, Name = account.Nickname, Rank = WorldRank(account), ProfilePicURL = PictureURL(account) };
 	}
 
 	public IEnumerator RetrieveFriendList(string username, string password, string version, string platform, string isMember, string world)
