@@ -96,6 +96,7 @@ public class Host
 			Engine.Frame();
 			return "";
 		case "answer":
+			if (EtceteraAndroid.alert == null) return "no alert is open\n";
 			EtceteraAndroidManager.AlertButtonClicked(argument);
 			return "";
 		case "click":
@@ -111,7 +112,9 @@ public class Host
 				field.onEndEdit.Invoke(text);
 			} else if (words[0] == "choose") {
 				Dropdown dropdown = target.GetComponent<Dropdown>();
-				dropdown.value = dropdown.options.FindIndex(o => o.text == text);
+				int option = dropdown.options.FindIndex(o => o.text == text);
+				if (option < 0) return argument + " has no option " + text + "\n";
+				dropdown.value = option;
 			} else if (control is UnityEngine.UI.Button button) {
 				button.onClick.Invoke();
 			} else if (control is Toggle toggle) {

@@ -83,7 +83,7 @@ public class AccountTests
 	[InlineData(2)]
 	[InlineData(3)]
 	[InlineData(4)]
-	public void AnErrorInALoadingStageStopsTheLoadingAndReturnsToLogin(int stage)
+	public void AnErrorInALoadingStageReturnsToLoginAndTheNextLoginFinishes(int stage)
 	{
 		Session league = new Session();
 		league.Register("ann", "Ann");
@@ -98,6 +98,11 @@ public class AccountTests
 		Assert.False(Shown("LoadingPage") || Shown("ProfilePage"));
 		league.Do("click Okay");
 		Assert.True(Shown("LoginAsUserPage"));
+		PLEngine.Instance.OnLoginJobComplete -= logout;
+		PLEngine.Instance.OnButtonAvailabilityJobComplete -= logout;
+		PLEngine.Instance.OnRetrieveNotificationJobComplete -= logout;
+		league.Login("ann");
+		Assert.True(Shown("ProfilePage"));
 	}
 
 	[Fact]

@@ -806,9 +806,7 @@ public partial class PLController : MonoBehaviour
     }
 
     /// <summary>
-    /// Forgets the last login. world goes back to "POCKET", since Vip() extends it. The next login
-    /// waits for its notification request again, so the completion goes back to the done flag
-    /// that LoadingPage moved to SetupNotificationPage.
+    /// Forgets the last login. world goes back to "POCKET", since Vip() extends it.
     /// </summary>
     void ResetVariables()
     {
@@ -821,6 +819,15 @@ public partial class PLController : MonoBehaviour
         playButtonAvailabilityCheck = 1;
         toggleIsOff = false;
 
+        ResetNotificationHandler();
+    }
+
+    /// <summary>
+    /// The next login waits for its notification request again, so the completion goes back to
+    /// the done flag that LoadingPage moved to SetupNotificationPage.
+    /// </summary>
+    void ResetNotificationHandler()
+    {
         PLEngine.Instance.OnRetrieveNotificationJobComplete -= SetupNotificationPage;
         PLEngine.Instance.OnRetrieveNotificationJobComplete -= CompleteNotificationRequest;
         PLEngine.Instance.OnRetrieveNotificationJobComplete += CompleteNotificationRequest;
@@ -884,6 +891,7 @@ public partial class PLController : MonoBehaviour
     void BackToLoginPage()
     {
         HideDialog();
+        ResetNotificationHandler();
         SetCurrentPage(previousPage);
         if(currentPage == Page.LoginVip)
         {
