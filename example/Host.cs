@@ -105,6 +105,8 @@ public class Host
 			GameObject target = GameObject.Find(argument);
 			if (!target) return "nothing active is called " + argument + "\n";
 			Selectable control = target.GetComponent<Selectable>();
+			// UI controls take input through the league's event system, which the league can switch off.
+			if (control && !GameObject.Find("PocketLeagueEventSystem")) return "the event system is off\n";
 			if (control && !control.interactable) return argument + " is disabled\n";
 			if (words[0] == "type") {
 				InputField field = target.GetComponent<InputField>();

@@ -113,6 +113,10 @@ public class AccountTests
 		league.Do("click Okay", "click User_RememberMe_Toggle");
 		league.Login("ann");
 		Assert.Equal("ann", PlayerPrefs.GetString("USER_USERNAME"));
+		// The VIP page's toggle is off, so its login stores nothing, whatever the user page's says.
+		league.Logout();
+		league.Do("click VipButton", "type Vip_Username_InputField ann", "type Vip_Password_InputField secret", "click Vip_Login_Button");
+		Assert.False(PlayerPrefs.HasKey("VIP_USERNAME") || PlayerPrefs.HasKey("VIP_REMEMBERME"));
 
 		Session restarted = new Session(league.prefsFile);
 		restarted.Do("click UserButton");

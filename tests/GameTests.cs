@@ -192,9 +192,13 @@ public class GameTests
 	}
 
 	[Fact]
-	public void BackKeyOnTheMenuAsksToExitOnce()
+	public void BackKeyEndsAGuestRoundThenOnTheMenuAsksToExitOnce()
 	{
 		Session game = new Session();
+		game.PlayAsGuest();
+		game.Do("back");
+		Assert.True(Shown("/Main") && !GloVar.isPlaying);
+		Assert.Null(AdManager.prompt);
 		game.Do("back");
 		Assert.Equal("Exit Game: Confirm? [Yes/No]", AdManager.prompt);
 		Assert.True(AdManager.Esc);

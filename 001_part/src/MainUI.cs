@@ -175,8 +175,8 @@ public class MainUI : MonoBehaviour
     {
 		if (Application.platform == RuntimePlatform.Android) {
 			// The Esc flag keeps the exit prompt from stacking while one is open. The almost-zero
-			// time scale freezes play without stopping time entirely.
-			if (!AdManager.Esc && GameObject.Find("Main")!=null && Input.GetKeyDown(KeyCode.Escape)) {
+			// time scale freezes the menu without stopping time entirely.
+			if (!AdManager.Esc && GameObject.Find("/Main")!=null && Input.GetKeyDown(KeyCode.Escape)) {
 				string[] vals = {"Yes","No"};
 				AdManager.BuyConsume("Exit Game","Confirm?",vals);
 				AdManager.Esc = true;
@@ -222,6 +222,7 @@ public class MainUI : MonoBehaviour
 	
 	public virtual void ResetGame()
 	{
+		GloVar.isPlaying = false;
 		SetScene("Main");
 	}
 	

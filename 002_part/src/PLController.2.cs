@@ -465,6 +465,7 @@ public partial class PLController : MonoBehaviour {
 	/// </summary>
 	private void CompleteRegister() {
 		ToggleLoadingWheel (false);
+		ToggleEventSystem (true);
 		Debug.Log ("User Button Clicked");
 
 		ShowAlertDialog ("Register Successful", RegisterSuccess);

@@ -623,7 +623,8 @@ public partial class PLController : MonoBehaviour
 
     /// <summary>
     /// Only fills fields when keys exist. With no saved keys, the input field and toggle keep
-    /// whatever they already show.
+    /// whatever they already show. The remember flag then follows this page's toggle, since both
+    /// login pages' toggles set it.
     /// </summary>
     void GetRememberUsername()
     {
@@ -641,6 +642,7 @@ public partial class PLController : MonoBehaviour
                 Debug.Log("Found RememberMe");
                 PageManager.Instance.GetToggleGameObject("Vip_RememberMe_Toggle").toggleRef.isOn = true;
             }
+            rememberUsername = PageManager.Instance.GetToggleGameObject("Vip_RememberMe_Toggle").toggleRef.isOn;
         }else{
             if(PlayerPrefs.HasKey("USER_USERNAME"))
             {
@@ -650,6 +652,7 @@ public partial class PLController : MonoBehaviour
             {
                 PageManager.Instance.GetToggleGameObject("User_RememberMe_Toggle").toggleRef.isOn = true;
             }
+            rememberUsername = PageManager.Instance.GetToggleGameObject("User_RememberMe_Toggle").toggleRef.isOn;
         }
     }
 
@@ -859,8 +862,8 @@ public partial class PLController : MonoBehaviour
 
     /// <summary>
     /// Every engine error ends here. errorLoading stops the loading stages. A failed registration
-    /// offers a retry, a failed login goes back to its login page, and anything else goes back to
-    /// the profile page.
+    /// turns input back on, which a retry switched off, and offers a retry; a failed login goes
+    /// back to its login page, and anything else goes back to the profile page.
     /// </summary>
     void Error(string _message)
     {
@@ -872,6 +875,7 @@ public partial class PLController : MonoBehaviour
 
         if(currentPage == Page.Register)
         {
+            ToggleEventSystem(true);
             ShowConfirmationDialog(error + ". Try again?", RetrySubmittion, BackToRegisterPage);
         }
         else if(currentPage == Page.Loading)
