@@ -10,7 +10,7 @@ public class BallonMovement : MonoBehaviour {
 		balloon = (GameElement) GetComponent(typeof(GameElement));
 		// Random.Range with int bounds excludes the max, so this is a 50/50 pick between rising
 		// and sinking.
-		isMoveUp = Random.Range(0, 2) != 0 ? false : true;
+		isMoveUp = Random.Range(0, 2) == 0;
 		if (isMoveUp) {		
 			balloon._animation.PlayDefault();
 		}

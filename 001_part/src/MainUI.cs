@@ -25,12 +25,12 @@ public class MainUI : MonoBehaviour
 	Button btnResume;
 	Button btnRestart;
 	Button btnMenu;
-	Button btnSoundOn2;
-	Button btnSoundOff2;
+	Button btnPauseSoundOn;
+	Button btnPauseSoundOff;
 	GameObject menuResult;
-	Button btnRestart2;
-	Button btnMenu2;
-	Button btnGameCenter2;
+	Button btnResultRestart;
+	Button btnResultMenu;
+	Button btnResultGameCenter;
 	exSpriteFont fontScore;
 	exSpriteFont fontHighScore;
 	GameObject menuTutorial;
@@ -75,12 +75,12 @@ public class MainUI : MonoBehaviour
 		btnResume = GameObject.Find("/Game/UIMenuPause/BtnResume").GetComponent<Button>();
 		btnRestart = GameObject.Find("/Game/UIMenuPause/BtnRestart").GetComponent<Button>();
 		btnMenu = GameObject.Find("/Game/UIMenuPause/BtnMenu").GetComponent<Button>();
-		btnSoundOn2 = GameObject.Find("/Game/UIMenuPause/BtnSoundOn").GetComponent<Button>();
-		btnSoundOff2 = GameObject.Find("/Game/UIMenuPause/BtnSoundOff").GetComponent<Button>();
+		btnPauseSoundOn = GameObject.Find("/Game/UIMenuPause/BtnSoundOn").GetComponent<Button>();
+		btnPauseSoundOff = GameObject.Find("/Game/UIMenuPause/BtnSoundOff").GetComponent<Button>();
 		
-		btnRestart2 = GameObject.Find("/Game/UIMenuResult/BtnPlay").GetComponent<Button>();
-		btnMenu2 = GameObject.Find("/Game/UIMenuResult/BtnMenu").GetComponent<Button>();
-		btnGameCenter2 = GameObject.Find("/Game/UIMenuResult/BtnGameCenter").GetComponent<Button>();
+		btnResultRestart = GameObject.Find("/Game/UIMenuResult/BtnPlay").GetComponent<Button>();
+		btnResultMenu = GameObject.Find("/Game/UIMenuResult/BtnMenu").GetComponent<Button>();
+		btnResultGameCenter = GameObject.Find("/Game/UIMenuResult/BtnGameCenter").GetComponent<Button>();
 		
 		btnOK = GameObject.Find("/Game/UIMenuTutorial/BtnOK").GetComponent<Button>();
 		btnTutorial = GameObject.Find("/Game/UI/BtnTutorial").GetComponent<Button>();
@@ -89,7 +89,7 @@ public class MainUI : MonoBehaviour
 		fontHighScore = GameObject.Find("/Game/UIMenuResult/FontHighscore").GetComponent<exSpriteFont>();
 		
 		// A missing "Sound" key reads as 1, so sound starts on for a new install.
-		GloVar.isSoundOn	= (PlayerPrefs.GetInt("Sound",1)==1) ? true : false;
+		GloVar.isSoundOn	= PlayerPrefs.GetInt("Sound",1)==1;
 		
 		// The audio clips load once per process, even when the scene reloads.
 		if(!GloVar.isSoundLoad) {
@@ -118,9 +118,9 @@ public class MainUI : MonoBehaviour
 		btnFreeGames.AddClickEvent(ClickFreeGames);
 		btnFreeGames.active = false;
 		btnSoundOn.AddClickEvent(ClickSound);
-		btnSoundOn2.AddClickEvent(ClickSound);
+		btnPauseSoundOn.AddClickEvent(ClickSound);
 		btnSoundOff.AddClickEvent(ClickSound);
-		btnSoundOff2.AddClickEvent(ClickSound);
+		btnPauseSoundOff.AddClickEvent(ClickSound);
 		
 		// A missing key reads as 0, which hides the progress bird in InitGame.
 		GloVar.highScore= PlayerPrefs.GetInt("Player HighScore");
@@ -128,10 +128,10 @@ public class MainUI : MonoBehaviour
 		btnPause.AddClickEvent(PauseGame);
         btnResume.AddClickEvent(ResumeGame);
         btnRestart.AddClickEvent(RestartGame);
-        btnRestart2.AddClickEvent(RestartGame);
+        btnResultRestart.AddClickEvent(RestartGame);
         btnMenu.AddClickEvent(BackToMenu);
-        btnMenu2.AddClickEvent(BackToMenu);
-		btnGameCenter2.AddClickEvent(ClickGameCenter);
+        btnResultMenu.AddClickEvent(BackToMenu);
+		btnResultGameCenter.AddClickEvent(ClickGameCenter);
 		btnOK.AddClickEvent(CloseTutorial);
 		btnTutorial.AddClickEvent(OpenTutorial);
 		
@@ -145,9 +145,9 @@ public class MainUI : MonoBehaviour
 			AudioManager.SetSoundVolume(0);
 			
 			btnSoundOn.gameObject.SetActive(false);
-			btnSoundOn2.gameObject.SetActive(false);
+			btnPauseSoundOn.gameObject.SetActive(false);
 			btnSoundOff.gameObject.SetActive(true);
-			btnSoundOff2.gameObject.SetActive(true);
+			btnPauseSoundOff.gameObject.SetActive(true);
 		}
 		else {
 			//ON Music
@@ -155,14 +155,14 @@ public class MainUI : MonoBehaviour
 			AudioManager.SetSoundVolume(1);
 
 			btnSoundOn.gameObject.SetActive(true);
-			btnSoundOn2.gameObject.SetActive(true);
+			btnPauseSoundOn.gameObject.SetActive(true);
 			btnSoundOff.gameObject.SetActive(false);
-			btnSoundOff2.gameObject.SetActive(false);
+			btnPauseSoundOff.gameObject.SetActive(false);
 		}
 		
 		// Both leaderboard buttons stay hidden whatever their click handlers do.
 		btnGameCenter.gameObject.SetActive(false);
-		btnGameCenter2.gameObject.SetActive(false);
+		btnResultGameCenter.gameObject.SetActive(false);
 		
 		// The league controller can start a round without a button, so it uses the overload with
 		// no parameters.
@@ -262,9 +262,9 @@ public class MainUI : MonoBehaviour
 			PlayerPrefs.SetInt("Sound",0);
 			
 			btnSoundOn.gameObject.SetActive(false);
-			btnSoundOn2.gameObject.SetActive(false);
+			btnPauseSoundOn.gameObject.SetActive(false);
 			btnSoundOff.gameObject.SetActive(true);
-			btnSoundOff2.gameObject.SetActive(true);
+			btnPauseSoundOff.gameObject.SetActive(true);
 			
 			//Off Music
 			AudioManager.SetMusicVolume(0);
@@ -275,9 +275,9 @@ public class MainUI : MonoBehaviour
 			PlayerPrefs.SetInt("Sound",1);
 			
 			btnSoundOn.gameObject.SetActive(true);
-			btnSoundOn2.gameObject.SetActive(true);
+			btnPauseSoundOn.gameObject.SetActive(true);
 			btnSoundOff.gameObject.SetActive(false);
-			btnSoundOff2.gameObject.SetActive(false);
+			btnPauseSoundOff.gameObject.SetActive(false);
 
 			//On Music
 			if (GloVar.currentScene == "Main")

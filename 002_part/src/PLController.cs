@@ -541,7 +541,6 @@ public partial class PLController : MonoBehaviour
         Debug.Log("User Button Clicked");
         SetCurrentPage(Page.LoginUser);
         isMember = "False";
-        world = world;
         TogglePocketLeague(true, false);
         ToggleLoadingPage(false);
         ChangeScene("LoginAsUserPage");
