@@ -5,7 +5,7 @@ using UnityEngine.UI;
 using Xunit;
 using static Session;
 
-/// <summary>League accounts: L1, L3 to L6 and L12 to L14, through the host.</summary>
+/// <summary>League accounts: start, login, register, privacy policy, profile, logout, back key and advert, through the host.</summary>
 public class AccountTests
 {
 	static void Run(IEnumerator request) { while (request.MoveNext()) {} }

@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 using static Session;
 
-/// <summary>The game's jobs G1 to G10, through the host, and the rules they rest on.</summary>
+/// <summary>The game's jobs, through the host, and the rules they rest on.</summary>
 public class GameTests
 {
 	static AudioSource Music() { return Get<AudioSource>("AudioManager"); }

@@ -1,7 +1,7 @@
 using Xunit;
 using static Session;
 
-/// <summary>Notifications, news and history (L9), friends (L10) and ranking (L11), through the host.</summary>
+/// <summary>Notifications, news and history, friends and ranking, through the host.</summary>
 public class InfoFriendRankTests
 {
 	static void SwitchUser(Session league, string username)

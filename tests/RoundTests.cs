@@ -2,7 +2,7 @@ using UnityEngine;
 using Xunit;
 using static Session;
 
-/// <summary>League rounds: the play page (L7) and a round in each mode (L8), through the host.</summary>
+/// <summary>League rounds: the play page and a round in each mode, through the host.</summary>
 public class RoundTests
 {
 	[Fact]
